@@ -74,9 +74,9 @@ namespace OEM_Info_Editor
 				{
 					StreamReader streamReader = File.OpenText(str);
 					string str1 = streamReader.ReadToEnd().Trim();
-					// Splitting on '\r' alone leaves the '\n' at the start of each following
+					// Splitting on '\n' leaves the '\r' of a Windows line end at the end of each
 					// piece, which is why every test below trims the line first.
-					string[] strArrays = str1.Split(new char[] { '\r' });
+					string[] strArrays = str1.Split(new char[] { '\n' });
 					for (int i = 1; i <= (int)strArrays.Length; i++)
 					{
 						// Requiring more than 13 characters means the key must be followed by a
@@ -188,7 +188,7 @@ namespace OEM_Info_Editor
 			streamWriter.WriteLine("[Support Information]");
 			// Each support row is written as LineN, numbered from 1 in order. On load, "Line1=" is
 			// what starts the support block.
-			string[] strArrays = text.Split(new char[] { '\r' });
+			string[] strArrays = text.Split(new char[] { '\n' });
 			for (int i = 1; i <= (int)strArrays.Length; i++)
 			{
 				streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim().ToString(), Environment.NewLine));

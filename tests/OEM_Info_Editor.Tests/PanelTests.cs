@@ -130,4 +130,29 @@ public class PanelTests : IDisposable
 		Assert.True(panel.lblSize.Visible);
 		Assert.False(panel.btnRLogo.Enabled);
 	}
+
+	[Fact]
+	public void SaveWritesEachFieldTrimmed()
+	{
+		ucXP panel = Open();
+		panel.tbManufacturer.Text = " Contoso ";
+		panel.tbModel.Text = "CX-100 ";
+		panel.tbSupport.Text = "\n\n Call 555-0100\nsupport.example \nMon-Fri\n\n";
+		Assert.Equal("The settings have been saved.", Click(panel.btnSaveOEM, null));
+		Assert.Equal(new string[] { "[General]", "Manufacturer=Contoso", "Model=CX-100", "[Support Information]", "Line1=Call 555-0100", "Line2=support.example", "Line3=Mon-Fri" }, File.ReadAllLines(Info));
+	}
+
+	[Fact]
+	public void SavedFieldsComeBackAtTheNextStart()
+	{
+		ucXP panel = Open();
+		panel.tbManufacturer.Text = "Contoso";
+		panel.tbModel.Text = "CX-100";
+		panel.tbSupport.Text = "Call 555-0100\nsupport.example\nMon-Fri";
+		Click(panel.btnSaveOEM, null);
+		panel = Open();
+		Assert.Equal("Contoso", panel.tbManufacturer.Text);
+		Assert.Equal("CX-100", panel.tbModel.Text);
+		Assert.Equal(new string[] { "Call 555-0100", "support.example", "Mon-Fri" }, panel.tbSupport.Lines);
+	}
 }
