@@ -101,11 +101,6 @@ public class PanelTests : IDisposable
 		return said;
 	}
 
-	private static Bitmap ReadBitmap(string path)
-	{
-		return new Bitmap(new MemoryStream(File.ReadAllBytes(path)));
-	}
-
 	[Fact]
 	public void OpenShowsWhatTheSystemFolderHolds()
 	{
@@ -154,5 +149,99 @@ public class PanelTests : IDisposable
 		Assert.Equal("Contoso", panel.tbManufacturer.Text);
 		Assert.Equal("CX-100", panel.tbModel.Text);
 		Assert.Equal(new string[] { "Call 555-0100", "support.example", "Mon-Fri" }, panel.tbSupport.Lines);
+	}
+
+	[Fact]
+	public void LoadLogoScalesThePictureTo172By114()
+	{
+		// The Open dialog starts in an empty folder: Mono's dialog deadlocks when it is closed
+		// while it still makes thumbnails of the pictures it shows.
+		string folder = Path.Combine(Path.GetTempPath(), "oem-logo-test");
+		string picture = Path.Combine(folder, "logo.png");
+		Directory.CreateDirectory(Path.Combine(folder, "empty"));
+		ucXP panel = Open();
+		panel.ofdLogo.InitialDirectory = Path.Combine(folder, "empty");
+		panel.tbManufacturer.Text = "Contoso";
+		File.WriteAllText(picture, "no picture");
+		Assert.StartsWith("The system returned the following information:", Click(panel.btnLogo, picture));
+		Assert.False(File.Exists(Logo));
+		new Bitmap(300, 200).Save(picture, ImageFormat.Png);
+		Assert.Null(Click(panel.btnLogo, picture));
+		Directory.Delete(folder, true);
+		Bitmap saved = new Bitmap(new MemoryStream(File.ReadAllBytes(Logo)));
+		Assert.Equal(ImageFormat.Bmp, saved.RawFormat);
+		Assert.Equal(new Size(172, 114), saved.Size);
+		Assert.Equal(new Size(172, 114), panel.pbLogo.Image.Size);
+		Assert.False(panel.lblSize.Visible);
+		Assert.True(panel.btnRLogo.Enabled);
+	}
+
+	[Fact]
+	public void RemoveLogoDeletesTheFile()
+	{
+		File.WriteAllText(Info, "[General]\r\nManufacturer=Contoso\r\n");
+		new Bitmap(172, 114).Save(Logo, ImageFormat.Bmp);
+		ucXP panel = Open();
+		Click(panel.btnRLogo, null);
+		Assert.False(File.Exists(Logo));
+		Assert.Null(panel.pbLogo.Image);
+		Assert.True(panel.lblSize.Visible);
+		Assert.False(panel.btnRLogo.Enabled);
+	}
+
+	[Fact]
+	public void CleanEmptiesTheFieldsAndSavesThem()
+	{
+		ucXP panel = Open();
+		panel.tbManufacturer.Text = "Contoso";
+		panel.tbModel.Text = "CX-100";
+		panel.tbSupport.Text = "Call 555-0100";
+		Assert.Equal("The settings have been saved.", Click(panel.btnClean, null));
+		Assert.Equal("", panel.tbManufacturer.Text + panel.tbModel.Text + panel.tbSupport.Text);
+		Assert.False(panel.btnClean.Enabled);
+		Assert.Equal(new string[] { "[General]", "Manufacturer=", "Model=", "[Support Information]", "Line1=" }, File.ReadAllLines(Info));
+	}
+
+	[Fact]
+	public void FieldsFollowTheManufacturerAndCleanFollowsAnyText()
+	{
+		ucXP panel = Open();
+		panel.tbManufacturer.Text = "Contoso";
+		Assert.True(panel.tbModel.Enabled && panel.tbSupport.Enabled && panel.gbLOGO.Enabled && panel.btnClean.Enabled);
+		panel.tbModel.Text = "CX-100";
+		panel.tbManufacturer.Text = " ";
+		Assert.False(panel.tbModel.Enabled || panel.tbSupport.Enabled || panel.gbLOGO.Enabled);
+		Assert.True(panel.btnClean.Enabled);
+		panel.tbModel.Text = "";
+		Assert.False(panel.btnClean.Enabled);
+		panel.tbSupport.Text = "Call 555-0100";
+		Assert.True(panel.btnClean.Enabled);
+		panel.tbSupport.Text = " ";
+		Assert.False(panel.btnClean.Enabled);
+	}
+
+	[Fact]
+	public void DownloadLinkStartsThePageAddress()
+	{
+		// Mono looks for the address as a program below the working directory first, so a script
+		// placed there stands in for the browser and leaves a marker when it runs.
+		string folder = Path.Combine(Path.GetTempPath(), "oem-link-test");
+		string page = Path.Combine(folder, "http:/www.vendor-tools.example/download.html");
+		string marker = Path.Combine(folder, "started");
+		Directory.CreateDirectory(Path.GetDirectoryName(page));
+		File.WriteAllText(page, "#!/bin/sh\ntouch '" + marker + "'\n");
+		System.Diagnostics.Process.Start("chmod", "+x '" + page + "'").WaitForExit();
+		string directory = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(folder);
+		ucXP panel = Open();
+		typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel.lbllXP, new object[] { new LinkLabelLinkClickedEventArgs(panel.lbllXP.Links[0]) });
+		Directory.SetCurrentDirectory(directory);
+		for (int i = 0; i < 50 && !File.Exists(marker); i++)
+		{
+			System.Threading.Thread.Sleep(100);
+		}
+		bool started = File.Exists(marker);
+		Directory.Delete(folder, true);
+		Assert.True(started);
 	}
 }
