@@ -74,6 +74,7 @@ namespace OEM_Info_Editor
 				{
 					StreamReader streamReader = File.OpenText(str);
 					string str1 = streamReader.ReadToEnd().Trim();
+					streamReader.Close();
 					// Splitting on '\n' leaves the '\r' of a Windows line end at the end of each
 					// piece, which is why every test below trims the line first.
 					string[] strArrays = str1.Split(new char[] { '\n' });
@@ -126,14 +127,14 @@ namespace OEM_Info_Editor
 											// without using up the expected line number.
 											j--;
 										}
-										else if (strArrays[i - 1].Trim().Substring(0, 8).ToString() == string.Concat("Line", j.ToString(), "="))
+										else if (strArrays[i - 1].Trim().Length >= 8 && strArrays[i - 1].Trim().Substring(0, 8).ToString() == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(8, strArrays[i - 1].Trim().Length - 8));
 										}
 									}
 									else if (j > 9)
 									{
-										if (strArrays[i - 1].Trim().Substring(0, 7).ToString() == string.Concat("Line", j.ToString(), "="))
+										if (strArrays[i - 1].Trim().Length >= 7 && strArrays[i - 1].Trim().Substring(0, 7).ToString() == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(7, strArrays[i - 1].Trim().Length - 7));
 										}
@@ -149,9 +150,6 @@ namespace OEM_Info_Editor
 							}
 						}
 					}
-					// The reader is closed only on success. An exception jumps to the message box
-					// below.
-					streamReader.Close();
 				}
 				// Without a manufacturer the other fields stay disabled, matching the rule in
 				// tbManufacturer_TextChanged.
@@ -181,21 +179,31 @@ namespace OEM_Info_Editor
 			// become empty LineN entries.
 			textBox.Text = textBox.Text.Trim();
 			string text = tbSupport.Text;
-			StreamWriter streamWriter = File.CreateText(str);
-			streamWriter.WriteLine("[General]");
-			streamWriter.WriteLine(string.Concat("Manufacturer=", tbManufacturer.Text.Trim()));
-			streamWriter.WriteLine(string.Concat("Model=", tbModel.Text.Trim()));
-			streamWriter.WriteLine("[Support Information]");
-			// Each support row is written as LineN, numbered from 1 in order. On load, "Line1=" is
-			// what starts the support block.
-			string[] strArrays = text.Split(new char[] { '\n' });
-			for (int i = 1; i <= (int)strArrays.Length; i++)
+			try
 			{
-				streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim().ToString(), Environment.NewLine));
+				using (StreamWriter streamWriter = File.CreateText(str))
+				{
+					streamWriter.WriteLine("[General]");
+					streamWriter.WriteLine(string.Concat("Manufacturer=", tbManufacturer.Text.Trim()));
+					streamWriter.WriteLine(string.Concat("Model=", tbModel.Text.Trim()));
+					streamWriter.WriteLine("[Support Information]");
+					// Each support row is written as LineN, numbered from 1 in order. On load, "Line1="
+					// is what starts the support block.
+					string[] strArrays = text.Split(new char[] { '\n' });
+					for (int i = 1; i <= (int)strArrays.Length; i++)
+					{
+						streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim().ToString(), Environment.NewLine));
+					}
+					streamWriter.Flush();
+					streamWriter.Close();
+				}
+				MessageBox.Show("The settings have been saved.", "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
-			streamWriter.Flush();
-			streamWriter.Close();
-			MessageBox.Show("The settings have been saved.", "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			catch (Exception exception)
+			{
+				Exception exception1 = exception;
+				MessageBox.Show(string.Concat(new string[] { "The system returned the following information:\r\nSource : ", exception1.Source, "\r\nDescription: ", exception1.Message }), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			}
 		}
 
 		private void btnLogo_Click(object sender, EventArgs e)
@@ -215,9 +223,14 @@ namespace OEM_Info_Editor
 						byte[] length = new byte[fileStream.Length + (long)1];
 						fileStream.Read(length, 0, (int)fileStream.Length);
 						fileStream.Close();
-						img = (Bitmap)Bitmap.FromStream(new MemoryStream(length));
+						Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(length));
 						// 172 × 114 is the size shown in lblSize and the size of pbLogo.
-						img = new Bitmap(img, new Size(172, 114));
+						img = new Bitmap(bitmap, new Size(172, 114));
+						bitmap.Dispose();
+						if (pbLogo.Image != null)
+						{
+							pbLogo.Image.Dispose();
+						}
 						pbLogo.Image = img;
 						MemoryStream memoryStream = new MemoryStream();
 						img.Save(memoryStream, ImageFormat.Bmp);

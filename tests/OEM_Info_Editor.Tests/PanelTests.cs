@@ -133,6 +133,16 @@ public class PanelTests : IDisposable
 		panel.tbManufacturer.Text = " Contoso ";
 		panel.tbModel.Text = "CX-100 ";
 		panel.tbSupport.Text = "\n\n Call 555-0100\nsupport.example \nMon-Fri\n\n";
+		// A folder in the file's place cannot be written: the failure is told, not thrown.
+		Directory.CreateDirectory(Info);
+		try
+		{
+			Assert.StartsWith("The system returned the following information:", Click(panel.btnSaveOEM, null));
+		}
+		finally
+		{
+			Directory.Delete(Info);
+		}
 		Assert.Equal("The settings have been saved.", Click(panel.btnSaveOEM, null));
 		Assert.Equal(new string[] { "[General]", "Manufacturer=Contoso", "Model=CX-100", "[Support Information]", "Line1=Call 555-0100", "Line2=support.example", "Line3=Mon-Fri" }, File.ReadAllLines(Info));
 	}
