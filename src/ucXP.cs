@@ -57,7 +57,7 @@ namespace OEM_Info_Editor
 		{
 			try
 			{
-				string str = Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMLOGO.BMP";
+				string str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP";
 				if (File.Exists(str))
 				{
 					pbLogo.ImageLocation = str;
@@ -69,7 +69,7 @@ namespace OEM_Info_Editor
 					lblSize.Visible = true;
 					btnRLogo.Enabled = false;
 				}
-				str = Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMINFO.INI";
+				str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
 				if (File.Exists(str))
 				{
 					StreamReader streamReader = File.OpenText(str);
@@ -78,42 +78,42 @@ namespace OEM_Info_Editor
 					// Splitting on '\n' leaves the '\r' of a Windows line end at the end of each
 					// piece, which is why every test below trims the line first.
 					string[] strArrays = str1.Split(new char[] { '\n' });
-					for (int i = 1; i <= (int)strArrays.Length; i++)
+					for (int i = 1; i <= strArrays.Length; i++)
 					{
 						// Requiring more than 13 characters means the key must be followed by a
 						// non-empty value.
-						if ((strArrays[i - 1].Trim().Length > 13 ? true : false) && strArrays[i - 1].Trim().Substring(0, 13).ToString() == "Manufacturer=")
+						if ((strArrays[i - 1].Trim().Length > 13 ? true : false) && strArrays[i - 1].Trim().Substring(0, 13) == "Manufacturer=")
 						{
 							tbManufacturer.Text = strArrays[i - 1].Trim().Substring(13, strArrays[i - 1].Trim().Length - 13);
 						}
-						if ((strArrays[i - 1].Trim().Length > 6 ? true : false) && strArrays[i - 1].Trim().Substring(0, 6).ToString() == "Model=")
+						if ((strArrays[i - 1].Trim().Length > 6 ? true : false) && strArrays[i - 1].Trim().Substring(0, 6) == "Model=")
 						{
 							tbModel.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
 						}
 						// A "Line1=" entry starts the support block. The inner loop then reads the
 						// following rows itself and advances i, so the outer loop resumes after
 						// the block.
-						if ((strArrays[i - 1].Trim().Length < 6 ? false : strArrays[i - 1].Trim().Substring(0, 6).ToString() == "Line1="))
+						if ((strArrays[i - 1].Trim().Length < 6 ? false : strArrays[i - 1].Trim().Substring(0, 6) == "Line1="))
 						{
 							tbSupport.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
 							i++;
 							// This counts the rows left after Line1 as the highest line number to
 							// look for, capped at 999 because keys are matched only up to three
 							// digits.
-							int length = ((int)strArrays.Length - i) + 2;
+							int length = (strArrays.Length - i) + 2;
 							if (length > 999)
 							{
 								length = 999;
 							}
 							for (int j = 2; j <= length; j++)
 							{
-								if (i <= (int)strArrays.Length)
+								if (i <= strArrays.Length)
 								{
 									// The key width depends on the digit count of j: "LineN=" is 6
 									// characters for 2–9, 7 for 10–99 and 8 for 100–999.
 									if ((strArrays[i - 1].Trim().Length < 6 ? false : j >= 2 && j <= 9))
 									{
-										if (strArrays[i - 1].Trim().Substring(0, 6).ToString() == string.Concat("Line", j.ToString(), "="))
+										if (strArrays[i - 1].Trim().Substring(0, 6) == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6));
 										}
@@ -127,14 +127,14 @@ namespace OEM_Info_Editor
 											// without using up the expected line number.
 											j--;
 										}
-										else if (strArrays[i - 1].Trim().Length >= 8 && strArrays[i - 1].Trim().Substring(0, 8).ToString() == string.Concat("Line", j.ToString(), "="))
+										else if (strArrays[i - 1].Trim().Length >= 8 && strArrays[i - 1].Trim().Substring(0, 8) == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(8, strArrays[i - 1].Trim().Length - 8));
 										}
 									}
 									else if (j > 9)
 									{
-										if (strArrays[i - 1].Trim().Length >= 7 && strArrays[i - 1].Trim().Substring(0, 7).ToString() == string.Concat("Line", j.ToString(), "="))
+										if (strArrays[i - 1].Trim().Length >= 7 && strArrays[i - 1].Trim().Substring(0, 7) == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(7, strArrays[i - 1].Trim().Length - 7));
 										}
@@ -173,7 +173,7 @@ namespace OEM_Info_Editor
 
 		private void btnSaveOEM_Click(object sender, EventArgs e)
 		{
-			string str = Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMINFO.INI";
+			string str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
 			TextBox textBox = tbSupport;
 			// The support text is trimmed before saving, so leading or trailing blank rows do not
 			// become empty LineN entries.
@@ -190,9 +190,9 @@ namespace OEM_Info_Editor
 					// Each support row is written as LineN, numbered from 1 in order. On load, "Line1="
 					// is what starts the support block.
 					string[] strArrays = text.Split(new char[] { '\n' });
-					for (int i = 1; i <= (int)strArrays.Length; i++)
+					for (int i = 1; i <= strArrays.Length; i++)
 					{
-						streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim().ToString(), Environment.NewLine));
+						streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim(), Environment.NewLine));
 					}
 					streamWriter.Flush();
 					streamWriter.Close();
@@ -208,19 +208,19 @@ namespace OEM_Info_Editor
 
 		private void btnLogo_Click(object sender, EventArgs e)
 		{
-			if (ofdLogo.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			if (ofdLogo.ShowDialog() == DialogResult.OK)
 			{
 				try
 				{
 					// Picking the destination file itself does nothing. The paths are compared
 					// case-insensitively.
-					if ((ofdLogo.FileName.ToString().ToUpper() != Environment.GetFolderPath(Environment.SpecialFolder.System).ToString().ToUpper() + "\\OEMLOGO.BMP"))
+					if ((ofdLogo.FileName.ToUpper() != Environment.GetFolderPath(Environment.SpecialFolder.System).ToUpper() + "\\OEMLOGO.BMP"))
 					{
 						FileStream fileStream = new FileStream(ofdLogo.FileName, FileMode.Open, FileAccess.Read);
 						// The file is read into memory and decoded from a copy, so the source file
 						// is closed before the picture is used. The buffer is one byte larger than
 						// the file.
-						byte[] length = new byte[fileStream.Length + (long)1];
+						byte[] length = new byte[fileStream.Length + 1];
 						fileStream.Read(length, 0, (int)fileStream.Length);
 						fileStream.Close();
 						Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(length));
@@ -234,14 +234,14 @@ namespace OEM_Info_Editor
 						pbLogo.Image = img;
 						MemoryStream memoryStream = new MemoryStream();
 						img.Save(memoryStream, ImageFormat.Bmp);
-						memoryStream.Position = (long)0;
-						byte[] numArray = new byte[memoryStream.Length + (long)1];
+						memoryStream.Position = 0;
+						byte[] numArray = new byte[memoryStream.Length + 1];
 						memoryStream.Read(numArray, 0, (int)memoryStream.Length);
 						// FileMode.Create replaces any existing logo file.
-						FileStream fileStream1 = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMLOGO.BMP", FileMode.Create, FileAccess.Write);
+						FileStream fileStream1 = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP", FileMode.Create, FileAccess.Write);
 						// This writes Length − 1 bytes, dropping the extra byte allocated in
 						// numArray, so exactly the saved BMP bytes reach the file.
-						fileStream1.Write(numArray, 0, (int)numArray.Length - 1);
+						fileStream1.Write(numArray, 0, numArray.Length - 1);
 						fileStream1.Close();
 						lblSize.Visible = false;
 						btnRLogo.Enabled = true;
@@ -265,9 +265,9 @@ namespace OEM_Info_Editor
 			btnRLogo.Enabled = false;
 			try
 			{
-				if ((pbLogo.ImageLocation.ToString().Trim().Length != 0 ? false : File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMLOGO.BMP")))
+				if ((pbLogo.ImageLocation.Trim().Length != 0 ? false : File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP")))
 				{
-					File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\OEMLOGO.BMP");
+					File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP");
 				}
 			}
 			catch (Exception exception)
