@@ -166,18 +166,16 @@ namespace OEM_Info_Editor
 			}
 			catch (Exception exception)
 			{
-				Exception exception1 = exception;
-				MessageBox.Show(string.Concat(new string[] { "The system returned the following information:\r\nSource : ", exception1.Source, "\r\nDescription: ", exception1.Message }), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(string.Concat("The system returned the following information:\r\nSource : ", exception.Source, "\r\nDescription: ", exception.Message), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
 		private void btnSaveOEM_Click(object sender, EventArgs e)
 		{
 			string str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
-			TextBox textBox = tbSupport;
 			// The support text is trimmed before saving, so leading or trailing blank rows do not
 			// become empty LineN entries.
-			textBox.Text = textBox.Text.Trim();
+			tbSupport.Text = tbSupport.Text.Trim();
 			string text = tbSupport.Text;
 			try
 			{
@@ -201,8 +199,7 @@ namespace OEM_Info_Editor
 			}
 			catch (Exception exception)
 			{
-				Exception exception1 = exception;
-				MessageBox.Show(string.Concat(new string[] { "The system returned the following information:\r\nSource : ", exception1.Source, "\r\nDescription: ", exception1.Message }), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(string.Concat("The system returned the following information:\r\nSource : ", exception.Source, "\r\nDescription: ", exception.Message), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
@@ -249,8 +246,7 @@ namespace OEM_Info_Editor
 				}
 				catch (Exception exception)
 				{
-					Exception exception1 = exception;
-					MessageBox.Show(string.Concat(new string[] { "The system returned the following information:\r\nSource : ", exception1.Source, "\r\nDescription: ", exception1.Message }), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(string.Concat("The system returned the following information:\r\nSource : ", exception.Source, "\r\nDescription: ", exception.Message), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
@@ -272,8 +268,7 @@ namespace OEM_Info_Editor
 			}
 			catch (Exception exception)
 			{
-				Exception exception1 = exception;
-				MessageBox.Show(string.Concat(new string[] { "The system returned the following information:\r\nSource : ", exception1.Source, "\r\nDescription: ", exception1.Message }), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(string.Concat("The system returned the following information:\r\nSource : ", exception.Source, "\r\nDescription: ", exception.Message), "OEM Info Editor", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
