@@ -82,18 +82,18 @@ namespace OEM_Info_Editor
 					{
 						// Requiring more than 13 characters means the key must be followed by a
 						// non-empty value.
-						if ((strArrays[i - 1].Trim().Length > 13 ? true : false) && strArrays[i - 1].Trim().Substring(0, 13) == "Manufacturer=")
+						if (strArrays[i - 1].Trim().Length > 13 && strArrays[i - 1].Trim().Substring(0, 13) == "Manufacturer=")
 						{
 							tbManufacturer.Text = strArrays[i - 1].Trim().Substring(13, strArrays[i - 1].Trim().Length - 13);
 						}
-						if ((strArrays[i - 1].Trim().Length > 6 ? true : false) && strArrays[i - 1].Trim().Substring(0, 6) == "Model=")
+						if (strArrays[i - 1].Trim().Length > 6 && strArrays[i - 1].Trim().Substring(0, 6) == "Model=")
 						{
 							tbModel.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
 						}
 						// A "Line1=" entry starts the support block. The inner loop then reads the
 						// following rows itself and advances i, so the outer loop resumes after
 						// the block.
-						if ((strArrays[i - 1].Trim().Length < 6 ? false : strArrays[i - 1].Trim().Substring(0, 6) == "Line1="))
+						if (strArrays[i - 1].Trim().Length >= 6 && strArrays[i - 1].Trim().Substring(0, 6) == "Line1=")
 						{
 							tbSupport.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
 							i++;
@@ -111,16 +111,16 @@ namespace OEM_Info_Editor
 								{
 									// The key width depends on the digit count of j: "LineN=" is 6
 									// characters for 2–9, 7 for 10–99 and 8 for 100–999.
-									if ((strArrays[i - 1].Trim().Length < 6 ? false : j >= 2 && j <= 9))
+									if (strArrays[i - 1].Trim().Length >= 6 && j >= 2 && j <= 9)
 									{
 										if (strArrays[i - 1].Trim().Substring(0, 6) == string.Concat("Line", j.ToString(), "="))
 										{
 											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6));
 										}
 									}
-									else if ((strArrays[i - 1].Trim().Length < 6 ? true : j < 10 || j > 99))
+									else if (strArrays[i - 1].Trim().Length < 6 || j < 10 || j > 99)
 									{
-										if ((strArrays[i - 1].Trim().Length < 6 ? true : j < 100 || j > 999))
+										if (strArrays[i - 1].Trim().Length < 6 || j < 100 || j > 999)
 										{
 											// A row shorter than 6 characters, or a j outside
 											// every range, steps j back. The row is skipped
@@ -158,7 +158,7 @@ namespace OEM_Info_Editor
 					gbLOGO.Enabled = false;
 					tbModel.Enabled = false;
 					tbSupport.Enabled = false;
-					if ((tbModel.Text.Trim().Length != 0 ? false : tbSupport.Text.Trim().Length == 0))
+					if (tbModel.Text.Trim().Length == 0 && tbSupport.Text.Trim().Length == 0)
 					{
 						btnClean.Enabled = false;
 					}
@@ -211,7 +211,7 @@ namespace OEM_Info_Editor
 				{
 					// Picking the destination file itself does nothing. The paths are compared
 					// case-insensitively.
-					if ((ofdLogo.FileName.ToUpper() != Environment.GetFolderPath(Environment.SpecialFolder.System).ToUpper() + "\\OEMLOGO.BMP"))
+					if (ofdLogo.FileName.ToUpper() != Environment.GetFolderPath(Environment.SpecialFolder.System).ToUpper() + "\\OEMLOGO.BMP")
 					{
 						FileStream fileStream = new FileStream(ofdLogo.FileName, FileMode.Open, FileAccess.Read);
 						// The file is read into memory and decoded from a copy, so the source file
@@ -261,7 +261,7 @@ namespace OEM_Info_Editor
 			btnRLogo.Enabled = false;
 			try
 			{
-				if ((pbLogo.ImageLocation.Trim().Length != 0 ? false : File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP")))
+				if (pbLogo.ImageLocation.Trim().Length == 0 && File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP"))
 				{
 					File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP");
 				}
@@ -298,7 +298,7 @@ namespace OEM_Info_Editor
 		{
 			// Clean stays enabled while any of the three fields holds non-blank text. The same
 			// test is repeated in the other TextChanged handlers.
-			if ((tbModel.Text.Trim().Length != 0 || tbManufacturer.Text.Trim().Length != 0 ? false : tbSupport.Text.Trim().Length == 0))
+			if (tbModel.Text.Trim().Length == 0 && tbManufacturer.Text.Trim().Length == 0 && tbSupport.Text.Trim().Length == 0)
 			{
 				btnClean.Enabled = false;
 				return;
@@ -308,7 +308,7 @@ namespace OEM_Info_Editor
 
 		private void tbManufacturer_TextChanged(object sender, EventArgs e)
 		{
-			if ((tbModel.Text.Trim().Length != 0 || tbManufacturer.Text.Trim().Length != 0 ? false : tbSupport.Text.Trim().Length == 0))
+			if (tbModel.Text.Trim().Length == 0 && tbManufacturer.Text.Trim().Length == 0 && tbSupport.Text.Trim().Length == 0)
 			{
 				btnClean.Enabled = false;
 			}
@@ -331,7 +331,7 @@ namespace OEM_Info_Editor
 
 		private void tbSupport_TextChanged(object sender, EventArgs e)
 		{
-			if ((tbModel.Text.Trim().Length != 0 || tbManufacturer.Text.Trim().Length != 0 ? false : tbSupport.Text.Trim().Length == 0))
+			if (tbModel.Text.Trim().Length == 0 && tbManufacturer.Text.Trim().Length == 0 && tbSupport.Text.Trim().Length == 0)
 			{
 				btnClean.Enabled = false;
 				return;
@@ -341,7 +341,7 @@ namespace OEM_Info_Editor
 
 		protected override void Dispose(bool disposing)
 		{
-			if ((!disposing ? false : components != null))
+			if (disposing && components != null)
 			{
 				components.Dispose();
 			}
