@@ -217,10 +217,10 @@ namespace OEM_Info_Editor
 						// The file is read into memory and decoded from a copy, so the source file
 						// is closed before the picture is used. The buffer is one byte larger than
 						// the file.
-						byte[] length = new byte[fileStream.Length + 1];
-						fileStream.Read(length, 0, (int)fileStream.Length);
+						byte[] fileBytes = new byte[fileStream.Length + 1];
+						fileStream.Read(fileBytes, 0, (int)fileStream.Length);
 						fileStream.Close();
-						Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(length));
+						Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(fileBytes));
 						// 172 × 114 is the size shown in lblSize and the size of pbLogo.
 						img = new Bitmap(bitmap, new Size(172, 114));
 						bitmap.Dispose();
@@ -232,14 +232,14 @@ namespace OEM_Info_Editor
 						MemoryStream memoryStream = new MemoryStream();
 						img.Save(memoryStream, ImageFormat.Bmp);
 						memoryStream.Position = 0;
-						byte[] numArray = new byte[memoryStream.Length + 1];
-						memoryStream.Read(numArray, 0, (int)memoryStream.Length);
+						byte[] bmpBytes = new byte[memoryStream.Length + 1];
+						memoryStream.Read(bmpBytes, 0, (int)memoryStream.Length);
 						// FileMode.Create replaces any existing logo file.
-						FileStream fileStream1 = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP", FileMode.Create, FileAccess.Write);
+						FileStream logoStream = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP", FileMode.Create, FileAccess.Write);
 						// This writes Length − 1 bytes, dropping the extra byte allocated in
-						// numArray, so exactly the saved BMP bytes reach the file.
-						fileStream1.Write(numArray, 0, numArray.Length - 1);
-						fileStream1.Close();
+						// bmpBytes, so exactly the saved BMP bytes reach the file.
+						logoStream.Write(bmpBytes, 0, bmpBytes.Length - 1);
+						logoStream.Close();
 						lblSize.Visible = false;
 						btnRLogo.Enabled = true;
 					}
