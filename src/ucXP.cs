@@ -57,10 +57,10 @@ namespace OEM_Info_Editor
 		{
 			try
 			{
-				string str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP";
-				if (File.Exists(str))
+				string path = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMLOGO.BMP";
+				if (File.Exists(path))
 				{
-					pbLogo.ImageLocation = str;
+					pbLogo.ImageLocation = path;
 					lblSize.Visible = false;
 					btnRLogo.Enabled = true;
 				}
@@ -69,74 +69,74 @@ namespace OEM_Info_Editor
 					lblSize.Visible = true;
 					btnRLogo.Enabled = false;
 				}
-				str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
-				if (File.Exists(str))
+				path = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
+				if (File.Exists(path))
 				{
-					StreamReader streamReader = File.OpenText(str);
-					string str1 = streamReader.ReadToEnd().Trim();
+					StreamReader streamReader = File.OpenText(path);
+					string text = streamReader.ReadToEnd().Trim();
 					streamReader.Close();
 					// Splitting on '\n' leaves the '\r' of a Windows line end at the end of each
 					// piece, which is why every test below trims the line first.
-					string[] strArrays = str1.Split(new char[] { '\n' });
-					for (int i = 1; i <= strArrays.Length; i++)
+					string[] lines = text.Split(new char[] { '\n' });
+					for (int i = 1; i <= lines.Length; i++)
 					{
 						// Requiring more than 13 characters means the key must be followed by a
 						// non-empty value.
-						if (strArrays[i - 1].Trim().Length > 13 && strArrays[i - 1].Trim().Substring(0, 13) == "Manufacturer=")
+						if (lines[i - 1].Trim().Length > 13 && lines[i - 1].Trim().Substring(0, 13) == "Manufacturer=")
 						{
-							tbManufacturer.Text = strArrays[i - 1].Trim().Substring(13, strArrays[i - 1].Trim().Length - 13);
+							tbManufacturer.Text = lines[i - 1].Trim().Substring(13, lines[i - 1].Trim().Length - 13);
 						}
-						if (strArrays[i - 1].Trim().Length > 6 && strArrays[i - 1].Trim().Substring(0, 6) == "Model=")
+						if (lines[i - 1].Trim().Length > 6 && lines[i - 1].Trim().Substring(0, 6) == "Model=")
 						{
-							tbModel.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
+							tbModel.Text = lines[i - 1].Trim().Substring(6, lines[i - 1].Trim().Length - 6);
 						}
 						// A "Line1=" entry starts the support block. The inner loop then reads the
 						// following rows itself and advances i, so the outer loop resumes after
 						// the block.
-						if (strArrays[i - 1].Trim().Length >= 6 && strArrays[i - 1].Trim().Substring(0, 6) == "Line1=")
+						if (lines[i - 1].Trim().Length >= 6 && lines[i - 1].Trim().Substring(0, 6) == "Line1=")
 						{
-							tbSupport.Text = strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6);
+							tbSupport.Text = lines[i - 1].Trim().Substring(6, lines[i - 1].Trim().Length - 6);
 							i++;
 							// This counts the rows left after Line1 as the highest line number to
 							// look for, capped at 999 because keys are matched only up to three
 							// digits.
-							int length = (strArrays.Length - i) + 2;
-							if (length > 999)
+							int lastLine = (lines.Length - i) + 2;
+							if (lastLine > 999)
 							{
-								length = 999;
+								lastLine = 999;
 							}
-							for (int j = 2; j <= length; j++)
+							for (int j = 2; j <= lastLine; j++)
 							{
-								if (i <= strArrays.Length)
+								if (i <= lines.Length)
 								{
 									// The key width depends on the digit count of j: "LineN=" is 6
 									// characters for 2–9, 7 for 10–99 and 8 for 100–999.
-									if (strArrays[i - 1].Trim().Length >= 6 && j >= 2 && j <= 9)
+									if (lines[i - 1].Trim().Length >= 6 && j >= 2 && j <= 9)
 									{
-										if (strArrays[i - 1].Trim().Substring(0, 6) == string.Concat("Line", j.ToString(), "="))
+										if (lines[i - 1].Trim().Substring(0, 6) == string.Concat("Line", j.ToString(), "="))
 										{
-											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(6, strArrays[i - 1].Trim().Length - 6));
+											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, lines[i - 1].Trim().Substring(6, lines[i - 1].Trim().Length - 6));
 										}
 									}
-									else if (strArrays[i - 1].Trim().Length < 6 || j < 10 || j > 99)
+									else if (lines[i - 1].Trim().Length < 6 || j < 10 || j > 99)
 									{
-										if (strArrays[i - 1].Trim().Length < 6 || j < 100 || j > 999)
+										if (lines[i - 1].Trim().Length < 6 || j < 100 || j > 999)
 										{
 											// A row shorter than 6 characters, or a j outside
 											// every range, steps j back. The row is skipped
 											// without using up the expected line number.
 											j--;
 										}
-										else if (strArrays[i - 1].Trim().Length >= 8 && strArrays[i - 1].Trim().Substring(0, 8) == string.Concat("Line", j.ToString(), "="))
+										else if (lines[i - 1].Trim().Length >= 8 && lines[i - 1].Trim().Substring(0, 8) == string.Concat("Line", j.ToString(), "="))
 										{
-											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(8, strArrays[i - 1].Trim().Length - 8));
+											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, lines[i - 1].Trim().Substring(8, lines[i - 1].Trim().Length - 8));
 										}
 									}
 									else if (j > 9)
 									{
-										if (strArrays[i - 1].Trim().Length >= 7 && strArrays[i - 1].Trim().Substring(0, 7) == string.Concat("Line", j.ToString(), "="))
+										if (lines[i - 1].Trim().Length >= 7 && lines[i - 1].Trim().Substring(0, 7) == string.Concat("Line", j.ToString(), "="))
 										{
-											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, strArrays[i - 1].Trim().Substring(7, strArrays[i - 1].Trim().Length - 7));
+											tbSupport.Text = string.Concat(tbSupport.Text, Environment.NewLine, lines[i - 1].Trim().Substring(7, lines[i - 1].Trim().Length - 7));
 										}
 									}
 									// Every inspected row is consumed, whether or not its key
@@ -172,14 +172,14 @@ namespace OEM_Info_Editor
 
 		private void btnSaveOEM_Click(object sender, EventArgs e)
 		{
-			string str = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
+			string path = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\OEMINFO.INI";
 			// The support text is trimmed before saving, so leading or trailing blank rows do not
 			// become empty LineN entries.
 			tbSupport.Text = tbSupport.Text.Trim();
 			string text = tbSupport.Text;
 			try
 			{
-				using (StreamWriter streamWriter = File.CreateText(str))
+				using (StreamWriter streamWriter = File.CreateText(path))
 				{
 					streamWriter.WriteLine("[General]");
 					streamWriter.WriteLine(string.Concat("Manufacturer=", tbManufacturer.Text.Trim()));
@@ -187,10 +187,10 @@ namespace OEM_Info_Editor
 					streamWriter.WriteLine("[Support Information]");
 					// Each support row is written as LineN, numbered from 1 in order. On load, "Line1="
 					// is what starts the support block.
-					string[] strArrays = text.Split(new char[] { '\n' });
-					for (int i = 1; i <= strArrays.Length; i++)
+					string[] lines = text.Split(new char[] { '\n' });
+					for (int i = 1; i <= lines.Length; i++)
 					{
-						streamWriter.Write(string.Concat("Line", i.ToString(), "=", strArrays[i - 1].Trim(), Environment.NewLine));
+						streamWriter.Write(string.Concat("Line", i.ToString(), "=", lines[i - 1].Trim(), Environment.NewLine));
 					}
 					streamWriter.Flush();
 					streamWriter.Close();
